@@ -153,6 +153,7 @@ namespace Alarm.Presentation
         {
             SoundFileName = Settings.Default.FileName;
             alarm.AlarmTime = new Time(Settings.Default.AlarmHour,Settings.Default.AlarmMinute);
+            alartr.Angle = alarm.AlarmTime.Hour * 30 + alarm.AlarmTime.Minute / 2d - 90;
             vol.Value = Settings.Default.Volume;
             AnimateAuto();
         }
@@ -284,7 +285,7 @@ namespace Alarm.Presentation
         {
             Storyboard highlight = (Storyboard)Resources["Highlight"];
             // Any running highlight is removed first so it only runs again when the state is
-            // ALARM.
+            // Alarming.
             highlight.Remove();
             if (!alarm.IsOn)
             {
@@ -300,7 +301,7 @@ namespace Alarm.Presentation
             }
             // While ringing, the label is always the turn-off prompt, overriding the text chosen
             // above.
-            if (alarm.State == AlarmState.ALARM)
+            if (alarm.State == AlarmState.Alarming)
             {
                 SoundName = WordDictionary.Current["Turnoff"];
                 highlight.Begin();
@@ -317,7 +318,7 @@ namespace Alarm.Presentation
             }
             else
             {
-                if (alarm.State != AlarmState.ALARM)
+                if (alarm.State != AlarmState.Alarming)
                 {
                     Microsoft.Win32.OpenFileDialog choofdlg = new Microsoft.Win32.OpenFileDialog();
                     choofdlg.Filter = "mp3|*.mp3|wav|*.wav|wma|*.wma";
@@ -348,7 +349,7 @@ namespace Alarm.Presentation
                     alarm.TuneOff();
                 }
             }
-            if (alarm.State == AlarmState.ALARM)
+            if (alarm.State == AlarmState.Alarming)
                 SoundName = WordDictionary.Current["Turnoff"];
             CalculateLabelText();
         }
@@ -359,7 +360,7 @@ namespace Alarm.Presentation
         /// </summary>
         private void left_Mouse(object sender, MouseButtonEventArgs e)
         {
-            if (alarm.State == AlarmState.ALARM)
+            if (alarm.State == AlarmState.Alarming)
             {
                 alarm.AddFiveMinutes();
                 SoundName = WordDictionary.Current["AddFiveMinute"];
@@ -424,6 +425,13 @@ namespace Alarm.Presentation
                     alartr.Angle = angle;
                 else
                     alartr.Angle = angle + 180;
+                // Twelve o'clock is at the top (Angle -90): 30 degrees an hour, half a degree a
+                // minute. A press exactly at the centre has no angle.
+                if (!double.IsNaN(alartr.Angle))
+                {
+                    double a = (alartr.Angle + 90) % 360;
+                    alarm.SetAlarm((ushort)(a / 30), (ushort)(a % 30 * 2));
+                }
             }
         }
 
@@ -441,13 +449,13 @@ namespace Alarm.Presentation
         /// </summary>
         private void Volume_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (alarm.State != AlarmState.ALARM)
+            if (alarm.State != AlarmState.Alarming)
                 StartPlaying(0.1f);
         }
 
         private void Volume_MouseUP(object sender, MouseButtonEventArgs e)
         {
-            if (alarm.State != AlarmState.ALARM)
+            if (alarm.State != AlarmState.Alarming)
                 StopPlaying();
         }
 
@@ -461,7 +469,7 @@ namespace Alarm.Presentation
 
         private void Key_Down(object sender, KeyEventArgs e)
         {
-            if (alarm.State==AlarmState.ALARM)
+            if (alarm.State==AlarmState.Alarming)
             {
                 alarm.AddFiveMinutes();
                 e.Handled = true;
@@ -550,7 +558,7 @@ namespace Alarm.Presentation
         /// </summary>
         private void Playing_Ended(object sender, RoutedEventArgs e)
         {
-            if(alarm.State == AlarmState.ALARM)
+            if(alarm.State == AlarmState.Alarming)
             {
                 alarm.AlarmTime = new Time(DateTime.Now);
                  alarm.AddFiveMinutes();
