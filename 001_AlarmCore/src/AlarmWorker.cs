@@ -62,13 +62,13 @@ namespace Alarm.Core
 
         private void StopAlarming()
         {
-            state = AlarmState.OnlyClock;
+            State = IsOn ? AlarmState.Waiting : AlarmState.OnlyClock;
             InvokeAlarmStopped();
         }
 
         public void SetAlarm(ushort hour, ushort minute)
         {
-            alarmTime = new Time(hour, minute);
+            AlarmTime = new Time(hour, minute);
         }
 
         public void AddFiveMinutes()
@@ -148,7 +148,7 @@ namespace Alarm.Core
 
                 // State becomes Waiting whether switching on or off; switching off then drops it
                 // to OnlyClock through StopAlarming, which also raises AlarmStopped.
-                state = AlarmState.Waiting;
+                State = AlarmState.Waiting;
 
                 if (!value)
                 {

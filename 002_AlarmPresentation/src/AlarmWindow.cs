@@ -84,9 +84,9 @@ namespace Alarm.Presentation
             alarm.AlarmStopped += (sender, args) => { StopPlaying(); CalculateLabelText(); };     //Подключили событие отключения
 
             CalculateLabelText();
-            // The working directory is taken here for the tray icon; the sound file itself lives
-            // under LocalApplicationData instead.
-            currentDir = Directory.GetCurrentDirectory();       //Получили местонахождение
+            // The program's folder is taken here for the tray icon, whatever the working directory;
+            // the sound file itself lives under LocalApplicationData instead.
+            currentDir = AppDomain.CurrentDomain.BaseDirectory;       //Получили местонахождение
 #pragma warning disable CS0162 // Обнаружен недостижимый код
 #pragma warning disable CS0618 // Тип или член устарел
             ((App)Application.Current).notifyIcon.Icon = new Icon(Path.Combine(currentDir, "Icon.ico"));

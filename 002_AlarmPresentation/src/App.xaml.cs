@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -27,8 +26,6 @@ namespace Alarm.Presentation
 		protected override void OnStartup(StartupEventArgs e)
 		{
 			AutoStart = e.Args.Contains("-autostart");
-			// The window reads Icon.ico from the current directory, and a start at login runs elsewhere.
-			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 			notifyIcon.Text = "Alarm";
 			notifyIcon.DoubleClick += (sender, args) => AlarmWindow.MainWindow.ShowWindow();
 			// Closing the window only hides it, so the tray menu is the way out.

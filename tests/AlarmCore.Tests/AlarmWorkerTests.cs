@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Alarm.Core;
 using Xunit;
@@ -22,24 +23,39 @@ namespace Alarm.Core.Tests
             return started;
         }
 
+        /// <summary>
+        /// Collects the names of changed properties other than the ticking CurrentTime.
+        /// </summary>
+        static List<string> Changes(AlarmWorker alarm)
+        {
+            List<string> changed = new List<string>();
+            alarm.PropertyChanged += (sender, args) => { if (args.PropertyName != "CurrentTime") changed.Add(args.PropertyName); };
+            return changed;
+        }
+
         [Fact]
         public void TurnsOnAndOff()
         {
             using (AlarmWorker alarm = new AlarmWorker())
             {
-                string changed = null;
+                List<string> changed = Changes(alarm);
                 int stopped = 0;
-                alarm.PropertyChanged += (sender, args) => { if (args.PropertyName != "CurrentTime") changed = args.PropertyName; };
                 alarm.AlarmStopped += delegate { stopped++; };
 
                 alarm.TuneOn();
                 Assert.True(alarm.IsOn);
                 Assert.Equal(AlarmState.Waiting, alarm.State);
-                Assert.Equal("IsOn", changed);
+                Assert.Equal(new[] { "IsOn", "State" }, changed);
+
+                changed.Clear();
+                alarm.SetAlarm(7, 30);
+                Assert.True(alarm.AlarmTime == new Time(7, 30));
+                Assert.Equal(new[] { "AlarmTime" }, changed);
 
                 alarm.TuneOff();
                 Assert.False(alarm.IsOn);
                 Assert.Equal(AlarmState.OnlyClock, alarm.State);
+                Assert.Equal("State", changed[changed.Count - 1]);
                 Assert.Equal(1, stopped);
             }
         }
@@ -62,12 +78,14 @@ namespace Alarm.Core.Tests
                 Assert.Equal(1, Ring(alarm, 2500));
                 int stopped = 0;
                 alarm.AlarmStopped += delegate { stopped++; };
+                List<string> changed = Changes(alarm);
 
                 alarm.AddFiveMinutes();
                 Assert.True(alarm.AlarmTime == new Time(DateTime.Now.AddMinutes(5)));
                 Assert.Equal(1, stopped);
                 Assert.True(alarm.IsOn);
-                Assert.NotEqual(AlarmState.Alarming, alarm.State);
+                Assert.Equal(AlarmState.Waiting, alarm.State);
+                Assert.Contains("State", changed);
             }
         }
 
