@@ -43,7 +43,7 @@ namespace Alarm.Core
         private void worker_Ticked(object sender, ProgressChangedEventArgs e)
         {
             // Raised on every tick so bindings to CurrentTime refresh each second.
-            InvokePropertyChanging("CurrentTime");
+            InvokePropertyChanged("CurrentTime");
 
             // Times stay equal for a whole minute, about sixty ticks; the Alarming check keeps
             // AlarmStarted from firing more than once in that minute. Time drops AM/PM, so a set
@@ -101,7 +101,7 @@ namespace Alarm.Core
             set
             {
                 state = value;
-                InvokePropertyChanging("State");
+                InvokePropertyChanged("State");
             }
         }
 
@@ -128,7 +128,7 @@ namespace Alarm.Core
             set
             {
                 alarmTime = value;
-                InvokePropertyChanging("AlarmTime");
+                InvokePropertyChanged("AlarmTime");
             }
         }
 
@@ -144,7 +144,7 @@ namespace Alarm.Core
             set
             {
                 isOn = value;
-                InvokePropertyChanging("IsOn");
+                InvokePropertyChanged("IsOn");
 
                 // State becomes Waiting whether switching on or off; switching off then drops it
                 // to OnlyClock through StopAlarming, which also raises AlarmStopped.
@@ -188,12 +188,12 @@ namespace Alarm.Core
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void InvokePropertyChanging(string propertyName)
+        private void InvokePropertyChanged(string propertyName)
         {
-            InvokePropertyChanging(new PropertyChangedEventArgs(propertyName));
+            InvokePropertyChanged(new PropertyChangedEventArgs(propertyName));
         }
 
-        private void InvokePropertyChanging(PropertyChangedEventArgs e)
+        private void InvokePropertyChanged(PropertyChangedEventArgs e)
         {
             if (PropertyChanged != null)
             {
