@@ -29,9 +29,9 @@ namespace Alarm.Presentation
         /// </summary>
         internal BackgroundWorker worker = new BackgroundWorker();
         /// <summary>
-        /// Название текущей директории
+        /// Папка программы
         /// </summary>
-        private readonly string currentDir;
+        private readonly string programDir;
         /// <summary>
         /// Анимирует громкость при начале проигрывания
         /// </summary>
@@ -41,7 +41,7 @@ namespace Alarm.Presentation
 		/// </summary>
         protected AlarmWorker alarm = new AlarmWorker();
         /// <summary>
-        /// Хранит имя файла, считанное из настроек. Файл помещается в директорию <see cref="CurrentDirectory"/>
+        /// Хранит имя файла, считанное из настроек. Файл помещается в директорию <see cref="LocalDirectory"/>
         /// </summary>
         public string SoundFileName = string.Empty;
         /// <summary>
@@ -86,10 +86,10 @@ namespace Alarm.Presentation
             CalculateLabelText();
             // The program's folder is taken here for the tray icon, whatever the working directory;
             // the sound file itself lives under LocalApplicationData instead.
-            currentDir = AppDomain.CurrentDomain.BaseDirectory;       //Получили местонахождение
+            programDir = AppDomain.CurrentDomain.BaseDirectory;       //Получили местонахождение
 #pragma warning disable CS0162 // Обнаружен недостижимый код
 #pragma warning disable CS0618 // Тип или член устарел
-            ((App)Application.Current).notifyIcon.Icon = new Icon(Path.Combine(currentDir, "Icon.ico"));
+            ((App)Application.Current).notifyIcon.Icon = new Icon(Path.Combine(programDir, "Icon.ico"));
 #pragma warning restore CS0618 // Тип или член устарел
 #pragma warning restore CS0162 // Обнаружен недостижимый код
             // LoadSettings runs here and again on Loaded; both calls apply the same stored values.
@@ -99,8 +99,8 @@ namespace Alarm.Presentation
             // CheckMessage call starts it.
             worker.WorkerReportsProgress = false;
             worker.WorkerSupportsCancellation = false;
-            worker.DoWork += new DoWorkEventHandler(Worker_ChackMessages);
-            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Worker_Completer);
+            worker.DoWork += new DoWorkEventHandler(Worker_CheckMessages);
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Worker_Completed);
             CheckMessage();
             UpdateMessageView();        // и отображели что в них.
 		}
@@ -109,7 +109,7 @@ namespace Alarm.Presentation
         /// Runs on the UI thread. A failed fetch clears the stored message, while an empty result
         /// keeps the previous one, so the link state only changes on a failure or a new message.
         /// </summary>
-        private void Worker_Completer(object sender, RunWorkerCompletedEventArgs e)
+        private void Worker_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Cancelled)
             {
@@ -133,7 +133,7 @@ namespace Alarm.Presentation
         /// Runs off the UI thread, so it must not touch controls or settings; the user id comes in
         /// as the argument. Any failure is reported as cancellation with an empty result.
         /// </summary>
-        private void Worker_ChackMessages(object sender, DoWorkEventArgs e)
+        private void Worker_CheckMessages(object sender, DoWorkEventArgs e)
         {
             int user = (int)e.Argument;
             try
@@ -242,11 +242,11 @@ namespace Alarm.Presentation
         /// <summary>
         /// Получить папку для локального размещения файлов
         /// </summary>
-        static string CurrentDirectory => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        static string LocalDirectory => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
         /// <summary>
         /// Объединить имя файла со служебной папкой
         /// </summary>
-        string LocalPath => Path.Combine(CurrentDirectory , "AlarmSound.mp3");
+        string LocalPath => Path.Combine(LocalDirectory, "AlarmSound.mp3");
         /// <summary>
         /// Начинает проигрывание с плавным нарастанием громкости.
         /// </summary>
