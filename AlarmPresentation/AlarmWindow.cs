@@ -153,7 +153,7 @@ namespace Alarm.Presentation
         {
             SoundFileName = Settings.Default.FileName;
             alarm.AlarmTime = new Time(Settings.Default.AlarmHour,Settings.Default.AlarmMinute);
-            alartr.Angle = alarm.AlarmTime.Hour * 30 + alarm.AlarmTime.Minute / 2d - 90;
+            alarmHandRotation.Angle = alarm.AlarmTime.Hour * 30 + alarm.AlarmTime.Minute / 2d - 90;
             vol.Value = Settings.Default.Volume;
             AnimateAuto();
         }
@@ -320,11 +320,11 @@ namespace Alarm.Presentation
             {
                 if (alarm.State != AlarmState.Alarming)
                 {
-                    Microsoft.Win32.OpenFileDialog choofdlg = new Microsoft.Win32.OpenFileDialog();
-                    choofdlg.Filter = "mp3|*.mp3|wav|*.wav|wma|*.wma";
-                    if (choofdlg.ShowDialog(this).Value)
+                    Microsoft.Win32.OpenFileDialog fileDialog = new Microsoft.Win32.OpenFileDialog();
+                    fileDialog.Filter = "mp3|*.mp3|wav|*.wav|wma|*.wma";
+                    if (fileDialog.ShowDialog(this).Value)
                     {
-                        FileInfo fi = new FileInfo(choofdlg.FileName);
+                        FileInfo fi = new FileInfo(fileDialog.FileName);
                         try
                         {
                             // Compares paths case-insensitively so a file that is already the
@@ -422,14 +422,14 @@ namespace Alarm.Presentation
                 double val = Math.Atan(clickPos.Y / clickPos.X);
                 double angle = val * 180 / Math.PI;
                 if (clickPos.X >= 0)
-                    alartr.Angle = angle;
+                    alarmHandRotation.Angle = angle;
                 else
-                    alartr.Angle = angle + 180;
+                    alarmHandRotation.Angle = angle + 180;
                 // Twelve o'clock is at the top (Angle -90): 30 degrees an hour, half a degree a
                 // minute. A press exactly at the centre has no angle.
-                if (!double.IsNaN(alartr.Angle))
+                if (!double.IsNaN(alarmHandRotation.Angle))
                 {
-                    double a = (alartr.Angle + 90) % 360;
+                    double a = (alarmHandRotation.Angle + 90) % 360;
                     alarm.SetAlarm((ushort)(a / 30), (ushort)(a % 30 * 2));
                 }
             }
@@ -438,7 +438,7 @@ namespace Alarm.Presentation
         /// <summary>
         /// Releasing the button anywhere over the grid or the hand ends the hand drag.
         /// </summary>
-        private void mouseP(object sender, MouseButtonEventArgs e)
+        private void Mouse_Released(object sender, MouseButtonEventArgs e)
         {
             SetValue(MousePressedProperty, false);
         }
