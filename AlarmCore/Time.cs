@@ -24,7 +24,7 @@ namespace Alarm.Core
         {
             // Folds the 24-hour clock into 0 to 11: 13:00 becomes 1, and both midnight and noon
             // become 0.
-            Hour = (ushort)((ushort)current.Hour < 12 ? current.Hour : current.Hour - 12);
+            Hour = (ushort)(current.Hour < 12 ? current.Hour : current.Hour - 12);
             Minute = (ushort)current.Minute;
         }
 

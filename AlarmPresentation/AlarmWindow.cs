@@ -69,8 +69,7 @@ namespace Alarm.Presentation
                         try
                         {
                             AlarmService service = new AlarmService();
-                            int i = service.Register();
-                            Settings.Default.UserId = i;
+                            Settings.Default.UserId = service.Register();
                             Settings.Default.Save();
                             MessageBox.Show(this, WordDictionary.Current["SuccedRegistration"]);
                         }
@@ -139,8 +138,7 @@ namespace Alarm.Presentation
             try
             {
                 AlarmService service = new AlarmService();
-                string message = service.GetMessage(user, "RU-RU");
-                e.Result = message;
+                e.Result = service.GetMessage(user, "RU-RU");
             }
             catch(Exception)
             {
@@ -419,8 +417,7 @@ namespace Alarm.Presentation
                 // Atan only covers -90..90 degrees, so points left of the centre get 180 added.
                 // For example, (-10,-10) gives 45+180=225. When X is 0 the division yields an
                 // infinity and Atan returns ±90.
-                double val = Math.Atan(clickPos.Y / clickPos.X);
-                double angle = val * 180 / Math.PI;
+                double angle = Math.Atan(clickPos.Y / clickPos.X) * 180 / Math.PI;
                 if (clickPos.X >= 0)
                     alarmHandRotation.Angle = angle;
                 else
@@ -488,8 +485,7 @@ namespace Alarm.Presentation
 
         internal void NightMode()
         {
-            NightMode mode = new NightMode();
-            mode.Show();
+            new NightMode().Show();
             SoundName = WordDictionary.Current["NightMode"];
         }
 
